@@ -195,7 +195,7 @@ public static class Chapters
 		Button("StoreButton", home, rig, "StoreButtonClicked", 300, -300);
 
 		game.optionsGroup = Obj("LevelOverOptionsGroup", over, 0, 0, 0, false);
-		game.levelOverScreensoundButton = Button("LevelOverSoundButton", game.optionsGroup, rig, "SoundButtonClicked");
+		game.levelOverScreensoundButton = Button("LevelOverSoundButton", topRight, rig, "SoundButtonClicked", -100);
 		Sprite("Face", game.levelOverScreensoundButton, "SOUND-ON-N");
 		string[] links = { "MoreGames", "Facebook", "Twitter", "Mail", "RateUs" };
 		for (int i = 0; i < links.Length; i++) Button(links[i] + "Button", game.optionsGroup, rig, links[i] + "ButtonClicked", i * 100 - 200, -100);

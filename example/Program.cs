@@ -65,9 +65,11 @@ public static class Host
 		Engine.Frame();
 	}
 
+	// A tap lands on a collider, so an active object with one comes first.
 	static GameObject Active(string name)
 	{
-		return GameObject.Find(name) ?? throw new ArgumentException("no active object named " + name);
+		return Engine.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy && g.collider != null) ?? GameObject.Find(name)
+			?? throw new ArgumentException("no active object named " + name);
 	}
 
 	static bool Tappable(GameObject go)
@@ -86,11 +88,14 @@ public static class Host
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 	}
 
-	/// <summary>The player vehicle's first points PP1.. enter or leave the named parking spot's trigger.</summary>
+	/// <summary>The player vehicle's first points PP1.. enter or leave the named parking spot's trigger; entering,
+	/// the vehicle stands on the spot, as no physics drives it there.</summary>
 	public static void Park(string spot, bool enter, int points)
 	{
 		var trigger = GameObject.Find("ParkingSpots").transform.Find(spot).gameObject;
 		var vehicle = GameObject.FindWithTag("PlayerVehicle");
+		Vector3 p = trigger.transform.position;
+		if (enter) vehicle.transform.position = new Vector3(p.x, vehicle.transform.position.y, p.z);
 		for (int i = 1; i <= points; i++) Engine.Trigger(trigger, vehicle.transform.Find("PP" + i).collider, enter);
 	}
 
@@ -113,6 +118,8 @@ public static class Host
 		if (go.GetComponent<tk2dSprite>() is tk2dSprite tk) text += ", sprite " + tk.spriteName;
 		if (go.renderer is Renderer r) text += ", renderer " + (r.enabled ? "on" : "off") + (r.material ? " " + r.material.name : "");
 		if (go.collider is Collider c && !c.enabled) text += ", collider off";
+		float angle = go.transform.localEulerAngles.z;
+		if (angle != 0) text += string.Format(CultureInfo.InvariantCulture, ", turned {0:F0}", angle > 180 ? angle - 360 : angle);
 		if (Camera.mainCamera is Camera cam)
 		{
 			Vector3 p = cam.WorldToScreenPoint(go.transform.position);

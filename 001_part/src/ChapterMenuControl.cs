@@ -281,6 +281,7 @@ public class ChapterMenuControl : MonoBehaviour
 		loadedCameraStoreGroup.transform.localRotation = Quaternion.identity;
 		loadedCameraStoreGroup.transform.localScale = 0.4f*(Vector3.one);
 		loadedCameraGMReference.UpdateStoreButtonsPositions();
+		loadedCameraGMReference.SetupStoreForChapterSelectionScene(Camera.mainCamera, false, 1 / loadedCameraGMReference.buyChaptersHolder.transform.lossyScale.x);
 	}
 	
 	

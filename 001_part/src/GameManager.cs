@@ -370,6 +370,7 @@ public class GameManager : MonoBehaviour {
 			timeToCompleteLevel = int.Parse(levelData.time);
 								
 			PlayerPrefs.DeleteKey("loadingScreenLoadLevel");
+			SetupStoreForChapterSelectionScene(Camera.mainCamera, true, 1 / buyChaptersHolder.transform.lossyScale.x);
 			// A full collection right after the prefab, audio and level loads.
 			System.GC.Collect();
 		}
@@ -1520,15 +1521,35 @@ public class GameManager : MonoBehaviour {
 	}
 	
 	public void OnStoreGroupLeftArrowClick(GameObject button) {
+		if(storePageNumber > 1) {
+			storePageNumber--;
+		}
+		buyChaptersHolder.transform.localPosition = new Vector3(-(storePageNumber - 1) * screenHalfDistance, buyChaptersHolder.transform.localPosition.y, buyChaptersHolder.transform.localPosition.z);
+		EnableNavButtons();
+		UpdateStorePageIndicators(storePageNumber, true);
 	}
 	
 	public void OnStoreGroupRightArrowClick(GameObject button) {
+		if(storePageNumber < storePageIndicators.Length) {
+			storePageNumber++;
+		}
+		buyChaptersHolder.transform.localPosition = new Vector3(-(storePageNumber - 1) * screenHalfDistance, buyChaptersHolder.transform.localPosition.y, buyChaptersHolder.transform.localPosition.z);
+		EnableNavButtons();
+		UpdateStorePageIndicators(storePageNumber, true);
 	}
 	
 	void EnableNavButtons() {
+		NGUITools.SetActive(storeLeftArrow, storePageNumber > 1);
+		NGUITools.SetActive(storeRightArrow, storePageNumber < storePageIndicators.Length);
 	}
 	
 	public void UpdateStorePageIndicators(int pageNumber, bool doFlurryLogging) {
+		for(int page = 0; page < storePageIndicators.Length; page++) {
+			storePageIndicators[page].spriteName = (page == pageNumber - 1) ? "PAGE-MARKERS-N" : "PAGE-MARKERS-D";
+		}
+		if(doFlurryLogging) {
+			AddFlurryLog("Store Page " + pageNumber);
+		}
 	}
 	
 	
@@ -1689,9 +1710,10 @@ public class GameManager : MonoBehaviour {
 	
 	void OnUnlockEverythingButtonClicked() {
 		if(AdAndIAPManager.manager) {
-			if(PlayerPrefs.GetInt("Ch2Unlocked") == 0
+			if(PlayerPrefs.GetInt("Ch1Unlocked") == 0
 				|| PlayerPrefs.GetInt("Ch3Unlocked") == 0
 				|| PlayerPrefs.GetInt("Ch2Unlocked") == 0
+				|| PlayerPrefs.GetInt("Ch4Unlocked") == 0
 				|| PlayerPrefs.GetInt("UnlimitedAutoRepair") == 0) {
 				AdAndIAPManager.manager.PurchaseItem("unlockeverything");
 				AddFlurryLog("Get Deal");

@@ -19,6 +19,12 @@ public class SplashScreenControl : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
+		if(Time.time - lastBannerChangeTime >= bannerChangeFrequency)
+		{
+			lastBannerChangeTime = Time.time;
+			i = (i + 1) % splashScreens.Length;
+			banner.renderer.material = splashScreens[i];
+		}
 		// The timer counts from this scene's load, so it restarts if the scene is reloaded.
 		if(Time.timeSinceLevelLoad > mainMenuLoadWaitTime)
 		{

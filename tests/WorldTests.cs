@@ -1,6 +1,7 @@
 using UnityEngine;
 using Xunit;
 
+// J19-J21: traffic lights, waypoint traffic and the small UI behaviours.
 public class WorldTests : GameTest
 {
 	[Fact]
@@ -42,5 +43,96 @@ public class WorldTests : GameTest
 	static int[] Layers(TrafficJunction junction)
 	{
 		return System.Array.ConvertAll(junction.trafficSignals, s => s.gameObject.layer);
+	}
+
+	[Fact]
+	public void WaypointTrafficStartsWhenSeenAndPingPongsAlongItsWaypoints()
+	{
+		WayPointSystem system = null;
+		Scene(() =>
+		{
+			var camera = Build.Camera(null, 5);
+			camera.transform.localPosition = new Vector3(0, 10, 0);
+			camera.transform.localRotation = Quaternion.Euler(90, 0, 0);
+			system = Build.Obj("WayPointSystem", null).Add<WayPointSystem>();
+			system.wayPoints = new Transform[4];
+			for (int i = 0; i < 4; i++) system.wayPoints[i] = Build.Obj("WayPoint" + (i + 1), system.gameObject, i < 2 ? -2 : 2, 0, i % 3 == 0 ? -2 : 2).transform;
+			var car = Build.Obj("WayPointCar", null, 100, 0, -4);
+			car.Add<MeshRenderer>();
+			car.Add<WayPointSubject>().parentSystem = system;
+			system.wayPointSubjects = new[] { car.transform };
+			system.subjectMovementSpeed = 4;
+			system.subjectTurnSpeed = 4;
+			system.wayPointChangeDistance = 1.5f;
+			system.pingPong = true;
+		});
+		var subject = Find("WayPointCar").transform;
+		Run("wait 1");
+		Assert.False(system.enabled);
+		Assert.Equal(100, subject.position.x);
+		subject.position = new Vector3(-2, 0, -4);
+		Run("wait 0.5");
+		Assert.True(system.enabled);
+		Assert.True(subject.position.z > -4);
+		float seconds = 0;
+		while (system.wayPoints[0].name == "WayPoint1" && seconds < 20) { Engine.Frame(); seconds += Engine.frameTime; }
+		Assert.Equal(new[] { "WayPoint4", "WayPoint3", "WayPoint2", "WayPoint1" }, System.Array.ConvertAll(system.wayPoints, w => w.name));
+	}
+
+	[Fact]
+	public void SettingsButtonsSwapTheirPushedAndEnabledSprites()
+	{
+		PlayerPrefs.SetString("ControlMode", "RightHanded");
+		Menu();
+		Run("click SettingsButton");
+		Assert.Equal("TAB-P", SpriteOf(Child("ControlsTab", "Face")));
+		Assert.Equal("TAB-N", SpriteOf(Child("TutorialsTab", "Face")));
+		Assert.Equal("TILT-D", SpriteOf(Child("UseTiltButton", "Face")));
+		Assert.False(Find("UseTiltButton").GetComponent<UISpriteEnable>().IsEnabled);
+		Run("click UseTiltButton");
+		Assert.True(Find("UseTiltButton").GetComponent<UISpriteEnable>().IsEnabled);
+		Assert.Equal("TILT-N", SpriteOf(Child("UseTiltButton", "Face")));
+		Assert.Equal("WHEEL-D", SpriteOf(Child("UseSteeringWheelButton", "Face")));
+		Run("click TutorialsTab");
+		Assert.Equal("TAB-N", SpriteOf(Child("ControlsTab", "Face")));
+		Assert.Equal("TAB-P", SpriteOf(Child("TutorialsTab", "Face")));
+		// Pushed while disabled, a tab shows its state once enabled again.
+		var tab = Find("AutoRepairTab").GetComponent<UIPushButton>();
+		tab.enabled = false;
+		tab.Push(true);
+		Assert.Equal("TAB-N", SpriteOf(Child("AutoRepairTab", "Face")));
+		tab.enabled = true;
+		Assert.Equal("TAB-P", SpriteOf(Child("AutoRepairTab", "Face")));
+	}
+
+	[Fact]
+	public void StretchInverseSpinnerAndTouchLookTurnAndScale()
+	{
+		Transform inverse = null, look = null;
+		Scene(() =>
+		{
+			var stretch = Build.Obj("Stretch", null).Add<UIStretch>();
+			stretch.transform.localScale = new Vector3(1024, 768, 1);
+			var child = Build.Obj("Inverse", stretch.gameObject).Add<UIStretchScaleInverse>();
+			child.parentStretch = stretch;
+			child.parentPanel = stretch.gameObject.Add<UIPanel>();
+			inverse = child.transform;
+			Build.Obj("Spinner", null).Add<LoadingScreenRotation>();
+			look = Build.Obj("Look", null).Add<TouchLook>().transform;
+		});
+		Run("wait 0.1");
+		Assert.Equal(0.75f, inverse.localScale.x, 3);
+		Find("Stretch").transform.localScale = new Vector3(2048, 768, 1);
+		Screen.width = 2048;
+		try { Run("wait 0.1"); }
+		finally { Screen.width = 1024; }
+		Assert.Equal(0.375f, inverse.localScale.x, 3);
+		Assert.Equal(1, inverse.localScale.y);
+		float angle = Find("Spinner").transform.localEulerAngles.z;
+		Run("wait 0.5");
+		Assert.Equal(angle - 15, Find("Spinner").transform.localEulerAngles.z, 1);
+		Run("touch 0 100 100 began", "touch 0 110 105 moved");
+		Assert.Equal(359, look.localEulerAngles.y, 1);
+		Assert.Equal(359.5f, look.localEulerAngles.x, 1);
 	}
 }

@@ -207,6 +207,7 @@ public class LevelTests : GameTest
 		Run("click LevelOverBackButton", "click StoreButton", "click StoreChaptersTab", "click StoreRightArrow");
 		Assert.Equal("SHOP", Text("TopLeftText"));
 		Assert.Equal(Screen.width / 2f, ScreenX("Chapter34Offer"), 0);
+		Assert.Equal(-Screen.width / 2f, ScreenX("Chapter12Offer"), 0);
 		Run("click LevelOverBackButton", "click LevelOverSettingsButton");
 		Assert.Equal("BackButtonClicked", Find("PauseSettingsBackButton").GetComponent<UIButtonMessage>().functionName);
 		Run("click PauseSettingsBackButton");

@@ -253,6 +253,7 @@ public class MenuTests : GameTest
 		Assert.True(Active("StoreLeftArrow"));
 		// Each page fills the screen: the page's offer stands at its centre.
 		Assert.Equal(Screen.width / 2f, ScreenX("Chapter34Offer"), 0);
+		Assert.Equal(-Screen.width / 2f, ScreenX("Chapter12Offer"), 0);
 		Run("click StoreRightArrow");
 		Assert.Equal(Screen.width / 2f, ScreenX("Chapter1234Offer"), 0);
 		Assert.False(Active("StoreRightArrow"));

@@ -8,13 +8,19 @@ using Xunit;
 // The engine stand-in keeps its state in statics, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public abstract class GameTest
+public abstract class GameTest : IDisposable
 {
 	protected GameTest()
 	{
 		Engine.Reset();
 		Menus.Register();
 		SettingsControl.IsDemo = false;
+	}
+
+	// No script may have thrown or logged an error on the way.
+	public void Dispose()
+	{
+		Assert.Empty(Engine.errors);
 	}
 
 	/// <summary>Commands as typed to example/ (click, touch, enter, wait...).</summary>

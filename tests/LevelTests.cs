@@ -96,7 +96,7 @@ public class LevelTests : GameTest
 		Run("enter Spot5");
 		Assert.NotNull(Vehicle.animationObject);
 		Run("wait 1");
-		Assert.NotEmpty(Engine.Objects.Where(g => g.name == "SchoolKid(Clone)"));
+		Assert.Contains(Engine.Objects, g => g.name == "SchoolKid(Clone)");
 		Run("wait 2");
 		Assert.True(Active("PopUp"));
 		Assert.Equal("ONE MORE STOP. THE NEXT VEHICLE IS READY.", Text("PopUpLabel"));

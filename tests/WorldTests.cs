@@ -48,34 +48,20 @@ public class WorldTests : GameTest
 	[Fact]
 	public void WaypointTrafficStartsWhenSeenAndPingPongsAlongItsWaypoints()
 	{
-		WayPointSystem system = null;
-		Scene(() =>
-		{
-			var camera = Build.Camera(null, 5);
-			camera.transform.localPosition = new Vector3(0, 10, 0);
-			camera.transform.localRotation = Quaternion.Euler(90, 0, 0);
-			system = Build.Obj("WayPointSystem", null).Add<WayPointSystem>();
-			system.wayPoints = new Transform[4];
-			for (int i = 0; i < 4; i++) system.wayPoints[i] = Build.Obj("WayPoint" + (i + 1), system.gameObject, i < 2 ? -2 : 2, 0, i % 3 == 0 ? -2 : 2).transform;
-			var car = Build.Obj("WayPointCar", null, 100, 0, -4);
-			car.Add<MeshRenderer>();
-			car.Add<WayPointSubject>().parentSystem = system;
-			system.wayPointSubjects = new[] { car.transform };
-			system.subjectMovementSpeed = 4;
-			system.subjectTurnSpeed = 4;
-			system.wayPointChangeDistance = 1.5f;
-			system.pingPong = true;
-		});
+		PlayerPrefs.SetInt("LoadingLevel", 3);
+		Engine.LoadScene("Chapter_03_911");
+		var system = Find("WayPointSystem").GetComponent<WayPointSystem>();
 		var subject = Find("WayPointCar").transform;
+		subject.position = new Vector3(100, 0, -5);
 		Run("wait 1");
 		Assert.False(system.enabled);
 		Assert.Equal(100, subject.position.x);
-		subject.position = new Vector3(-2, 0, -4);
+		subject.position = new Vector3(-4, 0, -5);
 		Run("wait 0.5");
 		Assert.True(system.enabled);
-		Assert.True(subject.position.z > -4);
+		Assert.True(subject.position.z > -5);
 		float seconds = 0;
-		while (system.wayPoints[0].name == "WayPoint1" && seconds < 20) { Engine.Frame(); seconds += Engine.frameTime; }
+		while (system.wayPoints[0].name == "WayPoint1" && seconds < 30) { Engine.Frame(); seconds += Engine.frameTime; }
 		Assert.Equal(new[] { "WayPoint4", "WayPoint3", "WayPoint2", "WayPoint1" }, System.Array.ConvertAll(system.wayPoints, w => w.name));
 	}
 

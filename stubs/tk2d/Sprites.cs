@@ -20,7 +20,6 @@ public class tk2dSprite : MonoBehaviour
 
 public class tk2dAnimatedSprite : tk2dSprite
 {
-	public bool playing;
-
-	public void Play() { playing = true; }
+	// Nothing is drawn, so there are no frames to run.
+	public void Play() { }
 }

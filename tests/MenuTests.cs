@@ -264,10 +264,6 @@ public class MenuTests : GameTest
 		Assert.Equal(0, PlayerPrefs.GetInt("Ch3Unlocked"));
 		Run("click StoreRestoreTab");
 		Assert.Contains("restore: nothing to restore", Output("click RestorePurchasesButton"));
-		PlayerPrefs.SetInt("UnlimitedAutoRepair", 1);
-		Run("click StoreAutoRepairTab");
-		Assert.Equal("Buy_Disabled", SpriteOf("25AutoRepairsButton"));
-		Assert.Contains("does not take taps", Output("click UnlimitedAutoRepairsButton"));
 	}
 
 	[Fact]

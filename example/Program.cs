@@ -110,7 +110,9 @@ public static class Host
 
 	public static string Describe(string name)
 	{
-		var go = Engine.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy) ?? Engine.Objects.FirstOrDefault(g => g.name == name);
+		string[] path = name.Split('/', 2);
+		var go = Engine.Objects.FirstOrDefault(g => g.name == path[0] && g.activeInHierarchy) ?? Engine.Objects.FirstOrDefault(g => g.name == path[0]);
+		if (go != null && path.Length > 1) go = go.transform.Find(path[1])?.gameObject;
 		if (go == null) return name + ": not in the scene";
 		string text = name + ": " + (go.activeInHierarchy ? "active" : "inactive");
 		if (go.GetComponent<UILabel>() is UILabel label) text += ", text \"" + label.text + "\"" + (label.enabled ? "" : " (hidden)");
@@ -118,8 +120,14 @@ public static class Host
 		if (go.GetComponent<tk2dSprite>() is tk2dSprite tk) text += ", sprite " + tk.spriteName;
 		if (go.renderer is Renderer r) text += ", renderer " + (r.enabled ? "on" : "off") + (r.material ? " " + r.material.name : "");
 		if (go.collider is Collider c && !c.enabled) text += ", collider off";
-		float angle = go.transform.localEulerAngles.z;
+		text += ", at " + Vector(go.transform.position);
+		float angle = go.transform.localEulerAngles.z, yaw = go.transform.localEulerAngles.y;
 		if (angle != 0) text += string.Format(CultureInfo.InvariantCulture, ", turned {0:F0}", angle > 180 ? angle - 360 : angle);
+		if (yaw != 0) text += string.Format(CultureInfo.InvariantCulture, ", turned about y {0:F0}", yaw > 180 ? yaw - 360 : yaw);
+		if (go.rigidbody is Rigidbody body) text += ", velocity " + Vector(body.velocity);
+		if (go.GetComponent<AudioSource>() is AudioSource audio)
+			text += string.Format(CultureInfo.InvariantCulture, ", sound {0} {1}, pitch {2:F2}, volume {3:F2}",
+				audio.clip ? audio.clip.name : "(none)", audio.isPlaying ? "playing" : "stopped", audio.pitch, audio.volume);
 		if (Camera.mainCamera is Camera cam)
 		{
 			Vector3 p = cam.WorldToScreenPoint(go.transform.position);
@@ -127,6 +135,8 @@ public static class Host
 		}
 		return text + ", layer " + go.layer;
 	}
+
+	static string Vector(Vector3 v) { return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", v.x, v.y, v.z); }
 
 	static string Pref(string key)
 	{

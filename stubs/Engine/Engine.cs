@@ -83,6 +83,7 @@ namespace UnityEngine
 			try { build(); }
 			finally { building--; }
 			foreach (var go in objects.Skip(first).ToArray()) if (go.transform.parent == null) Wake(go);
+			Console.WriteLine("[scene] " + name);
 		}
 
 		// Awake and OnEnable on what has just become live; OnDisable on what has stopped being live.

@@ -1,5 +1,5 @@
-// Stand-in for the ads, analytics and billing manager. It prints what it would do; billing always answers unpaid,
-// so PurchaseItem and RestorePurchases grant nothing.
+// Stand-in for the ads, analytics and billing manager. It prints what it would do (the banner only when it changes);
+// billing always answers unpaid, so PurchaseItem and RestorePurchases grant nothing.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -7,6 +7,7 @@ using UnityEngine;
 public class AdAndIAPManager : MonoBehaviour
 {
 	public static AdAndIAPManager manager;
+	bool bannerShown;
 
 	void Awake()
 	{
@@ -21,7 +22,12 @@ public class AdAndIAPManager : MonoBehaviour
 	}
 
 	public void CreateBannerAd() { print("[ads] banner created"); }
-	public void ToggleBannerAd(bool state) { print("[ads] banner " + (state ? "shown" : "hidden")); }
+	public void ToggleBannerAd(bool state)
+	{
+		if (state == bannerShown) return;
+		bannerShown = state;
+		print("[ads] banner " + (state ? "shown" : "hidden"));
+	}
 	public void smartToggleBannerAd(bool state) { ToggleBannerAd(state); }
 	public void ShowInterstitialAd() { print("[ads] interstitial shown"); }
 	public void CheckForRateUsPopUp() { print("[rate us] checked"); }

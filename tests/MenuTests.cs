@@ -102,6 +102,7 @@ public class MenuTests : GameTest
 		Assert.True(Active("TutorialControls"));
 		Run("click TopLeftBackButton");
 		Assert.Equal("SETTINGS", Text("TopLeftText"));
+		Assert.False(Active("TutorialControls"));
 		Run("click TrophiesButton");
 		Assert.Equal("TROPHY COLLECTION", Text("TopLeftText"));
 		Assert.False(Active("Settings"));

@@ -676,6 +676,7 @@ public class ChapterMenuControl : MonoBehaviour
 		UpdateScreens();
 		
 		NGUITools.SetActive(settingsObject,false);
+		NGUITools.SetActive(tutorialsObject,false);
 		NGUITools.SetActive(levelsPlane,false);
 		NGUITools.SetActive(trophiesObject,false);
 		NGUITools.SetActive(loadedCameraStoreGroup,false);
@@ -708,6 +709,7 @@ public class ChapterMenuControl : MonoBehaviour
 		NGUITools.SetActive(trophiesObject,false);
 		NGUITools.SetActive(loadedCameraStoreGroup,false);
 		NGUITools.SetActive(settingsObject,true);
+		NGUITools.SetActive(tutorialsObject,false);
 		NGUITools.SetActive(topLeftBackButton,true);
 		
 		NGUITools.SetActive(chapterPageIndicatorObject,false);
@@ -749,6 +751,7 @@ public class ChapterMenuControl : MonoBehaviour
 		
 		NGUITools.SetActive(chapterPageIndicatorObject,false);
 		NGUITools.SetActive(settingsObject,false);
+		NGUITools.SetActive(tutorialsObject,false);
 		UpdateTopRightDisplay("trophies");
 		UpdateArrows(false,levelPlaneTargetX);
 	}
@@ -788,6 +791,11 @@ public class ChapterMenuControl : MonoBehaviour
 					break;
 				case ChaptersScreen.onSettings:
 					SettingsButtonClicked();
+					storeButton.SetActive(true);
+					homesButton.SetActive(false);
+					break;
+				case ChaptersScreen.onSettingsTutorials:
+					SettingsTutorialsButtonClicked();
 					storeButton.SetActive(true);
 					homesButton.SetActive(false);
 					break;
@@ -1023,6 +1031,7 @@ public class ChapterMenuControl : MonoBehaviour
 		NGUITools.SetActive(loadedCameraStoreGroup,true);
 		NGUITools.SetActive(chaptersPlane,false);
 		NGUITools.SetActive(settingsObject,false);
+		NGUITools.SetActive(tutorialsObject,false);
 		NGUITools.SetActive(trophiesObject,false);
 		NGUITools.SetActive(topLeftBackButton,true);
 		NGUITools.SetActive(chapterPageIndicatorObject,false);
@@ -1366,6 +1375,8 @@ public class ChapterMenuControl : MonoBehaviour
 		dictionary.Add( "Source", "From Buy Auto Repair Button");
 		AddFlurryLog("Open Store ", dictionary);
 
+		homesButton.SetActive(true);
+		storeButton.SetActive(false);
 		OpenStore();
 		loadedCameraGMReference.OnStoreAutoRepairButtonClicked();
 	}

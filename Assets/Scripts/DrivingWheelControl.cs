@@ -102,9 +102,9 @@ public class DrivingWheelControl : MonoBehaviour
                     else
                     {
                         // Atan2 takes (x, y), so 0 degrees points straight up and clockwise is
-                        // positive; 57.29578 converts radians to degrees.
-                        angle = Mathf.Atan2(touchPosition.x - positionOfBG.x, touchPosition.y - positionOfBG.y) * 57.29578f;
-                        previousAngle = Mathf.Atan2(previousTouchPosition.x - positionOfBG.x, previousTouchPosition.y - positionOfBG.y) * 57.29578f;
+                        // positive.
+                        angle = Mathf.Atan2(touchPosition.x - positionOfBG.x, touchPosition.y - positionOfBG.y) * Mathf.Rad2Deg;
+                        previousAngle = Mathf.Atan2(previousTouchPosition.x - positionOfBG.x, previousTouchPosition.y - positionOfBG.y) * Mathf.Rad2Deg;
                         driftAngle = previousAngle - angle;
                         // Crossing straight down flips Atan2 between +180 and -180. A jump past
                         // 300 degrees is wrapped back, e.g. 170 - (-175) = 345 becomes -15.

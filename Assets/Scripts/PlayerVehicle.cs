@@ -149,7 +149,7 @@ public class PlayerVehicle : MonoBehaviour {
         // Only the exact string "Accelerometer" selects tilt. A missing sensitivity key reads as
         // 0, which keeps tilt steering at zero.
         TiltControl = PlayerPrefs.GetString("ControlMode").Equals("Accelerometer");
-    	TiltSensitivity = PlayerPrefs.GetFloat("AccelSensitivity");
+    	TiltSensitivity = PlayerPrefs.GetFloat(SettingsControl.kAccelerometerSensitivityKey);
 
 	}
 	

@@ -67,9 +67,10 @@ public class TrophyMenuControl : MonoBehaviour {
 			trophieSprites[i].atlas = trophyAtlas;
 			trophieSprites[i].depth = 1;
 			
-			// A chapter counts as complete only when its progress equals exactly 33554431; any
-			// other value, including a missing key (0), shows it locked.
-			if(PlayerPrefs.GetInt("Ch" + (i + 1) + "Progress") == 33554431){
+			// A chapter counts as complete only when its progress equals exactly
+			// kProgressAfterFinishingAllLevels; any other value, including a missing key (0), shows
+			// it locked.
+			if(PlayerPrefs.GetInt("Ch" + (i + 1) + "Progress") == GameManager.kProgressAfterFinishingAllLevels){
 				trophieSpriteBGs[i].atlas = trophyAtlas;
 				trophieSpriteBGs[i].enabled = true;
 				trophieSpriteBGs[i].spriteName = "TROPHY_LIGHT";
@@ -82,10 +83,10 @@ public class TrophyMenuControl : MonoBehaviour {
 		
 		trophiesBackGround.spriteName = "TROPHY-BG";
 		// These four lines assume at least four trophy sprites.
-		trophieSprites[0].spriteName = (PlayerPrefs.GetInt("Ch1Progress") == 33554431)? "SBD-n":"SBD-d";
-		trophieSprites[1].spriteName = (PlayerPrefs.GetInt("Ch2Progress") == 33554431)? "NYCD-N":"NYCD-D";
-		trophieSprites[2].spriteName = (PlayerPrefs.GetInt("Ch3Progress") == 33554431)? "911-N":"911-D";
-		trophieSprites[3].spriteName = (PlayerPrefs.GetInt("Ch4Progress") == 33554431)? "LAX-N":"LAX-D";
+		trophieSprites[0].spriteName = (PlayerPrefs.GetInt("Ch1Progress") == GameManager.kProgressAfterFinishingAllLevels)? "SBD-n":"SBD-d";
+		trophieSprites[1].spriteName = (PlayerPrefs.GetInt("Ch2Progress") == GameManager.kProgressAfterFinishingAllLevels)? "NYCD-N":"NYCD-D";
+		trophieSprites[2].spriteName = (PlayerPrefs.GetInt("Ch3Progress") == GameManager.kProgressAfterFinishingAllLevels)? "911-N":"911-D";
+		trophieSprites[3].spriteName = (PlayerPrefs.GetInt("Ch4Progress") == GameManager.kProgressAfterFinishingAllLevels)? "LAX-N":"LAX-D";
 // reset the arrow buttons
 		NGUITools.SetActive(leftArrowButton, false);
 		NGUITools.SetActive(rightArrowButton, true);
@@ -143,7 +144,7 @@ public class TrophyMenuControl : MonoBehaviour {
 		// Trophy objects must be named by chapter number ("1".."4"); any other name makes
 		// int.Parse throw.
 		int chNumber = int.Parse(trophy.name);
-		if(PlayerPrefs.GetInt("Ch" + chNumber + "Progress") != 33554431){
+		if(PlayerPrefs.GetInt("Ch" + chNumber + "Progress") != GameManager.kProgressAfterFinishingAllLevels){
 			NGUITools.SetActive(trophyMessage, true);
 			// Chapters outside 1..4 open the message with its previous text.
 			switch(chNumber){

@@ -920,7 +920,7 @@ public class GameManager : MonoBehaviour {
 		}
 		case "Lose": {
 			log += GetLevelNumberWithinCurrentPack().ToString();
-			logParameters.Add("Reason", levelLoseReason.ToString());
+			logParameters.Add("Reason", levelLoseReason);
 			AddFlurryLog(log, logParameters);
 			break;
 		}
@@ -1120,13 +1120,13 @@ public class GameManager : MonoBehaviour {
 			print("auto repair toggle button clicked");
 			if(PlayerPrefs.GetInt("AutoRepairOn") == 1) {
 				Dictionary<string,string> dict = new Dictionary<string, string>();
-				dict.Add("Level", GetChapterName().ToString());
+				dict.Add("Level", GetChapterName());
 				AddFlurryLog("Auto Repair OFF", dict);
 				PlayerPrefs.SetInt("AutoRepairOn",0);
 				PlayerPrefs.Save();
 			} else if(PlayerPrefs.GetInt("AutoRepairOn") == 0) {
 				Dictionary<string,string> dict = new Dictionary<string, string>();
-				dict.Add("Level", GetChapterName().ToString());
+				dict.Add("Level", GetChapterName());
 				AddFlurryLog("Auto Repair ON", dict);
 				PlayerPrefs.SetInt("AutoRepairOn",1);
 				PlayerPrefs.Save();
@@ -1322,7 +1322,7 @@ public class GameManager : MonoBehaviour {
 		StoreScreenUpdate();
 		if(button) {
 			Dictionary<string,string> dict = new Dictionary<string, string>();
-			dict.Add("Level ", GetChapterName().ToString());
+			dict.Add("Level ", GetChapterName());
 			AddFlurryLog("Open Store ", dict);
 		}
 	}
@@ -1331,10 +1331,10 @@ public class GameManager : MonoBehaviour {
 		// Tabs spread outward from a 3:2 layout. Example: 16:9 has ratio 1.778, which shifts the
 		// outer tabs by 0.278 * 400, about 111 units, giving x of about -751 and 751.
 		float ratio = ((Screen.width*1.0f)/(Screen.height*1.0f));
-		storeButtons[0].transform.localPosition = new Vector3((-640 - (((float)(ratio-1.5f))*400)),-486,-0.2f);
-		storeButtons[1].transform.localPosition = new Vector3((-220 - (((float)(ratio-1.5f))*200)),-486,-0.2f);
-		storeButtons[2].transform.localPosition = new Vector3((220 + (((float)(ratio-1.5f))*200)),-486,-0.2f);
-		storeButtons[3].transform.localPosition = new Vector3((640 + (((float)(ratio-1.5f))*400)),-486,-0.2f);
+		storeButtons[0].transform.localPosition = new Vector3((-640 - ((ratio-1.5f)*400)),-486,-0.2f);
+		storeButtons[1].transform.localPosition = new Vector3((-220 - ((ratio-1.5f)*200)),-486,-0.2f);
+		storeButtons[2].transform.localPosition = new Vector3((220 + ((ratio-1.5f)*200)),-486,-0.2f);
+		storeButtons[3].transform.localPosition = new Vector3((640 + ((ratio-1.5f)*400)),-486,-0.2f);
 	}
 	
 	void TrophyCabinetButtonClicked() {
@@ -1696,7 +1696,7 @@ public class GameManager : MonoBehaviour {
 				|| PlayerPrefs.GetInt("Ch4Unlocked") == 0) {
 				AdAndIAPManager.manager.PurchaseItem("unlockalllevels");
 				Dictionary<string,string> dict = new Dictionary<string, string>();
-				dict.Add("Level", GetChapterName().ToString());
+				dict.Add("Level", GetChapterName());
 				if(Application.loadedLevelName == "ChapterMenu") {
 					 dict = new Dictionary<string, string>();
 					dict.Add("Level", "From Chapter Menu");

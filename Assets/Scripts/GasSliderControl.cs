@@ -48,12 +48,12 @@ public class GasSliderControl : MonoBehaviour
 			objectPosOnScreen = Camera.mainCamera.WorldToScreenPoint(thisTransform.position);
 			// Touch half-extents: one eighth of the screen width and 35% of its height around the
 			// slider centre.
-			screenSliderWidth = ((float)Screen.width)*0.125f;
-			screenSliderHeight = ((float)Screen.height)*0.35f;
+			screenSliderWidth = Screen.width*0.125f;
+			screenSliderHeight = Screen.height*0.35f;
 		}
 		
 		//If touched with the Knob in bounds, change the knob position to the point that it was touched
-		if(isGameObjectTouched(objectPosOnScreen,(float)screenSliderWidth,(float)screenSliderHeight) && Time.timeScale > 0.5f)
+		if(isGameObjectTouched(objectPosOnScreen,screenSliderWidth,screenSliderHeight) && Time.timeScale > 0.5f)
 		{
 			//inverse transformpoint took into account that the position is local to the slider and not on the screen
 			//it essentially does an inverse transformation into data that is handleable if we are searching locally&relatively
@@ -105,7 +105,7 @@ public class GasSliderControl : MonoBehaviour
 	                //such that will our hitPoint will remain static
 	                if(Mathf.Abs(displacement.x)<xSize)
 	                {
-	                   hitPoint = Camera.mainCamera.ScreenToWorldPoint((Vector3)Input.touches[i].position);
+	                   hitPoint = Camera.mainCamera.ScreenToWorldPoint(Input.touches[i].position);
 	                   isTouched = true;
 	                }
 	                // The lock is released on Ended or Canceled; the release frame itself still
@@ -121,7 +121,7 @@ public class GasSliderControl : MonoBehaviour
 	             displacement = Input.touches[i].position - (Vector2)screenPosition;
 	             if((Mathf.Abs(displacement.x)<xSize) && (Mathf.Abs(displacement.y)<ySize) && (Input.touches[i].phase == TouchPhase.Began))
 	             {
-	                hitPoint = Camera.mainCamera.ScreenToWorldPoint((Vector3)Input.touches[i].position);
+	                hitPoint = Camera.mainCamera.ScreenToWorldPoint(Input.touches[i].position);
 	                isTouched = true;
 	                touchStarted = true;
 	                touchFingerID = Input.touches[i].fingerId;

@@ -92,7 +92,7 @@ public class TrophyMenuControl : MonoBehaviour {
 		NGUITools.SetActive(rightArrowButton, true);
 
 //calculate sliding distance
-		float screenRatio = ((float)Screen.width) / ((float)Screen.height * 1.00f);
+		float screenRatio = (float)Screen.width / Screen.height;
 		// 745 at a 1.5 aspect ratio; e.g. 16:9 (about 1.778) with a multiplier of 100 gives about
 		// 772.8.
 		slidingDistance =  745 + (screenRatio - 1.500f) * ScreenRatioMultiplier;

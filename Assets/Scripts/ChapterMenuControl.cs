@@ -93,12 +93,12 @@ public class ChapterMenuControl : MonoBehaviour
 	private float velocity;
 	private Vector3 lastTouchPosition;
 	private Vector3 touchStartPosition;
-	private Vector3 touchEndPosition1;
-	private Vector3 touchStartPosition1;
+	private Vector3 buttonReleasePosition;
+	private Vector3 buttonPressPosition;
 	private Vector3 touchEndPosition;
 	private Vector3[] chapterScales;
-	private Vector3 sBSize;
-	private float sBMulti = 2.0f;
+	private Vector3 defaultChapterScale;
+	private float centredChapterScaleFactor = 2.0f;
 	private float closestDistance;
 	private int targetj;
 	private bool isGod;
@@ -367,13 +367,13 @@ public class ChapterMenuControl : MonoBehaviour
 			
 		}
 		
-		sBSize = chapterObjects[0].transform.localScale;
+		defaultChapterScale = chapterObjects[0].transform.localScale;
 			
 		// One target scale per chapter, with the first one enlarged because chapter 0 starts
 		// centred. Update indexes this array by chapter, so it needs at least as many entries as
 		// chapterButtons.
-		chapterScales = new Vector3[]{sBSize*sBMulti,sBSize,sBSize,sBSize,sBSize};
-		chapterObjects[0].transform.localScale = sBSize*sBMulti;
+		chapterScales = new Vector3[]{defaultChapterScale*centredChapterScaleFactor,defaultChapterScale,defaultChapterScale,defaultChapterScale,defaultChapterScale};
+		chapterObjects[0].transform.localScale = defaultChapterScale*centredChapterScaleFactor;
 	}
 	
 	// Update is called once per frame
@@ -654,12 +654,12 @@ public class ChapterMenuControl : MonoBehaviour
 		for (j=0;j<chapterNos;j++) {
 			if(j == targetj)
 			{
-				chapterScales[j] = sBSize*sBMulti;
+				chapterScales[j] = defaultChapterScale*centredChapterScaleFactor;
 				chapterPageIndicators[j].spriteName = "PAGE-MARKERS-N";
 			}
 			else
 			{
-				chapterScales[j] = sBSize;
+				chapterScales[j] = defaultChapterScale;
 				chapterPageIndicators[j].spriteName = "PAGE-MARKERS-D";
 			}
 		}
@@ -869,19 +869,19 @@ public class ChapterMenuControl : MonoBehaviour
 	private void ChapterButtonPressed(GameObject chapter)
 	{
 		lastPressedChapterButton = chapter;
-		touchStartPosition1  = Input.mousePosition;
+		buttonPressPosition  = Input.mousePosition;
 	}
 	
 	private void ChapterButtonReleased(GameObject chapter)
 	{
-		touchEndPosition1  = Input.mousePosition;
+		buttonReleasePosition  = Input.mousePosition;
 		
 		if(chapter == lastPressedChapterButton)
-			if(Mathf.Abs(touchStartPosition1.x-touchEndPosition1.x) < 10)
+			if(Mathf.Abs(buttonPressPosition.x-buttonReleasePosition.x) < 10)
 		{
-			// Only the centred chapter is drawn at sBMulti (2x) scale, so the 1.5x test lets a tap
-			// open just that chapter. Tapping a side chapter does nothing here.
-			if(chapter.transform.localScale.x > sBSize.x*1.5f)
+			// Only the centred chapter is drawn at centredChapterScaleFactor (2x) scale, so the 1.5x
+			// test lets a tap open just that chapter. Tapping a side chapter does nothing here.
+			if(chapter.transform.localScale.x > defaultChapterScale.x*1.5f)
 			{
 				// The chapter object's name must be its number. If parsing fails, chapterNo
 				// becomes 0 and the starter chapter opens.
@@ -1052,18 +1052,18 @@ public class ChapterMenuControl : MonoBehaviour
 		}
 		else
 		{
-			for(int countPos = 0; countPos < 5;countPos++)
+			for(int levelIndex = 0; levelIndex < 5;levelIndex++)
 			{
-				for(int push = 0; push < 4;push++)
+				for(int chapterIndex = 0; chapterIndex < 4;chapterIndex++)
 				{
-					levelButtonSetup sb = (levelButtons[push+4*countPos].GetComponent<levelButtonSetup>());
-					// Button slot push+4*countPos reads the star count stored under
-					// Ch{push+1}Lv{countPos+1+5*pack}. For example, pack 2, countPos 0, push 3
-					// gives Ch4Lv11 on button 3, which is shown as level 4.
-					sb.UpdateState(true,PlayerPrefs.GetInt(string.Format("Ch{0}Lv{1}StarCount",push+1,countPos+1+5*currentPack)),push+1+4*countPos);
+					levelButtonSetup levelButton = (levelButtons[chapterIndex+4*levelIndex].GetComponent<levelButtonSetup>());
+					// Button slot chapterIndex+4*levelIndex reads the star count stored under
+					// Ch{chapterIndex+1}Lv{levelIndex+1+5*pack}. For example, pack 2, levelIndex 0,
+					// chapterIndex 3 gives Ch4Lv11 on button 3, which is shown as level 4.
+					levelButton.UpdateState(true,PlayerPrefs.GetInt(string.Format("Ch{0}Lv{1}StarCount",chapterIndex+1,levelIndex+1+5*currentPack)),chapterIndex+1+4*levelIndex);
 					// The name is set to "ChN:LvM" because LevelButtonReleased parses the chapter
 					// and level back out of it.
-					sb.name = string.Format("Ch{0}:Lv{1}",(push+1),(countPos+1+5*currentPack));
+					levelButton.name = string.Format("Ch{0}:Lv{1}",(chapterIndex+1),(levelIndex+1+5*currentPack));
 				}
 			}
 		}
@@ -1074,13 +1074,13 @@ public class ChapterMenuControl : MonoBehaviour
 	{
 		print("Update Starter Level Stars And Unlock");
 		{
-			for(int countPos = 0; countPos < 5;countPos++)
+			for(int levelIndex = 0; levelIndex < 5;levelIndex++)
 			{
-				for(int push = 0; push < 4;push++)
+				for(int chapterIndex = 0; chapterIndex < 4;chapterIndex++)
 				{
-					levelButtonSetup sb = (starterLevelButtons[push+4*countPos].GetComponent<levelButtonSetup>());
-					sb.UpdateState(true,PlayerPrefs.GetInt(string.Format("Ch{0}Lv{1}StarCount",push+1,countPos+1)),push+1+4*countPos);
-					sb.name = string.Format("Ch{0}:Lv{1}",(push+1),(countPos+1));
+					levelButtonSetup levelButton = (starterLevelButtons[chapterIndex+4*levelIndex].GetComponent<levelButtonSetup>());
+					levelButton.UpdateState(true,PlayerPrefs.GetInt(string.Format("Ch{0}Lv{1}StarCount",chapterIndex+1,levelIndex+1)),chapterIndex+1+4*levelIndex);
+					levelButton.name = string.Format("Ch{0}:Lv{1}",(chapterIndex+1),(levelIndex+1));
 				}
 			}
 		}
@@ -1089,15 +1089,15 @@ public class ChapterMenuControl : MonoBehaviour
 	private void LevelButtonPressed(GameObject level)
 	{
 		lastPressedLevelButton = level;
-		touchStartPosition1  = Input.mousePosition;
+		buttonPressPosition  = Input.mousePosition;
 	}
 	
 	private void LevelButtonReleased(GameObject level)
 	{
-		touchEndPosition1  = Input.mousePosition;
+		buttonReleasePosition  = Input.mousePosition;
 		
 		if(level == lastPressedLevelButton)
-			if(Mathf.Abs(touchStartPosition1.x-touchEndPosition1.x) < 20)
+			if(Mathf.Abs(buttonPressPosition.x-buttonReleasePosition.x) < 20)
 		{
 			int currentLevel = 1;
 			if(chapterNo > 0)

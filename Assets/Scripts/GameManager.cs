@@ -1496,11 +1496,11 @@ public class GameManager : MonoBehaviour {
 	/// wrap, so 21 shows as 1. A pack outside 0..4 gives 0.
 	/// </summary>
 	int GetLevelNumberWithinCurrentPack() {
-		int[] chapterLastLevelNos = new int[5] { 1, 6, 11, 16, 21};
+		int[] chapterFirstLevelNos = new int[5] { 1, 6, 11, 16, 21};
 		int levelNumber = 0;
 		int currentPack = PlayerPrefs.GetInt("LoadedPack");
 		if(currentPack >= 0 && currentPack < 5) {
-			levelNumber = chapterNumber + ((this.levelNumber - chapterLastLevelNos[currentPack])* 4);
+			levelNumber = chapterNumber + ((this.levelNumber - chapterFirstLevelNos[currentPack])* 4);
 			if(levelNumber > 20) {
 				levelNumber %= 20;
 			}
@@ -1734,50 +1734,50 @@ public class GameManager : MonoBehaviour {
 		Color disabledColor = new Vector4(0.38f,0.38f,0.38f,1);
 
 		
-		UILabel buyButtonLabel1 = autoRepair25Button.transform.parent.Find("25AutoRepairsButtonLabel").GetComponent<UILabel>();
-		UILabel buyButtonLabel2 = autoRepair60Button.transform.parent.Find("60AutoRepairsButtonLabel").GetComponent<UILabel>();
-		UILabel buyButtonLabel3 = unlimitedAutoRepairButton.transform.parent.Find("UnlimitedAutoRepairsButtonLabel").GetComponent<UILabel>();
-		UILabel buyButtonLabel4 = chapters1234Button.transform.parent.Find("Chapter1234ButtonLabel").GetComponent<UILabel>();
-		UILabel buyButtonLabel5 = unlockEverythingButton.transform.parent.Find("UnlockEverythingButtonLabel").GetComponent<UILabel>();
+		UILabel autoRepair25Label = autoRepair25Button.transform.parent.Find("25AutoRepairsButtonLabel").GetComponent<UILabel>();
+		UILabel autoRepair60Label = autoRepair60Button.transform.parent.Find("60AutoRepairsButtonLabel").GetComponent<UILabel>();
+		UILabel unlimitedAutoRepairLabel = unlimitedAutoRepairButton.transform.parent.Find("UnlimitedAutoRepairsButtonLabel").GetComponent<UILabel>();
+		UILabel chapters1234Label = chapters1234Button.transform.parent.Find("Chapter1234ButtonLabel").GetComponent<UILabel>();
+		UILabel unlockEverythingLabel = unlockEverythingButton.transform.parent.Find("UnlockEverythingButtonLabel").GetComponent<UILabel>();
 		if(PlayerPrefs.GetInt("UnlimitedAutoRepair") == 1) {
 			autoRepair25Button.collider.enabled = false;
 			autoRepair25Button.spriteName = "Buy_Disabled";
-			if(buyButtonLabel1) {
-				buyButtonLabel1.color = disabledColor;
+			if(autoRepair25Label) {
+				autoRepair25Label.color = disabledColor;
 			}
 			autoRepair60Button.collider.enabled = false;
 			autoRepair60Button.spriteName = "Buy_Disabled";
-			if(buyButtonLabel2) {
-				buyButtonLabel2.color = disabledColor;
+			if(autoRepair60Label) {
+				autoRepair60Label.color = disabledColor;
 			}
 			unlimitedAutoRepairButton.collider.enabled = false;
 			unlimitedAutoRepairButton.spriteName = "Buy_Disabled";
-			if(buyButtonLabel3) {
-				buyButtonLabel3.color = disabledColor;
+			if(unlimitedAutoRepairLabel) {
+				unlimitedAutoRepairLabel.color = disabledColor;
 			}
 		} else {
 			autoRepair25Button.collider.enabled = true;
 			autoRepair25Button.spriteName = "Buy";
-			if(buyButtonLabel1) {
-				buyButtonLabel1.color = enabledColor;
+			if(autoRepair25Label) {
+				autoRepair25Label.color = enabledColor;
 			}
 			autoRepair60Button.collider.enabled = true;
 			autoRepair60Button.spriteName = "Buy";
-			if(buyButtonLabel2) {
-				buyButtonLabel2.color = enabledColor;
+			if(autoRepair60Label) {
+				autoRepair60Label.color = enabledColor;
 			}
 			unlimitedAutoRepairButton.collider.enabled = true;
 			unlimitedAutoRepairButton.spriteName = "Buy";
-			if(buyButtonLabel3) {
-				buyButtonLabel3.color = enabledColor;
+			if(unlimitedAutoRepairLabel) {
+				unlimitedAutoRepairLabel.color = enabledColor;
 			}
 		} 
 		
-		bool cond1 = false;
-		bool cond2 = false;
+		bool chapters12Owned = false;
+		bool chapters34Owned = false;
 		
 		if(PlayerPrefs.GetInt("Ch1Unlocked") == 1 && PlayerPrefs.GetInt("Ch2Unlocked") == 1) {
-			 cond1 = true;
+			 chapters12Owned = true;
 			chapters12Button.collider.enabled = false;
 			chapters12Button.spriteName = "Buy_Disabled";
 		} else {
@@ -1786,7 +1786,7 @@ public class GameManager : MonoBehaviour {
 		}
 		
 		if(PlayerPrefs.GetInt("Ch3Unlocked") == 1 && PlayerPrefs.GetInt("Ch4Unlocked") == 1) {
-			 cond2 = true;
+			 chapters34Owned = true;
 			chapters34Button.collider.enabled = false;
 			chapters34Button.spriteName = "Buy_Disabled";
 		} else {
@@ -1794,31 +1794,31 @@ public class GameManager : MonoBehaviour {
 			chapters34Button.spriteName = "Buy";
 		}
 		
-		if(cond1 && cond2) {
+		if(chapters12Owned && chapters34Owned) {
 			chapters1234Button.collider.enabled = false;
 			chapters1234Button.spriteName = "Buy_Disabled";
-			if(buyButtonLabel4) {
-				buyButtonLabel4.color = disabledColor;
+			if(chapters1234Label) {
+				chapters1234Label.color = disabledColor;
 			}
 		} else {
 			chapters1234Button.collider.enabled = true;
 			chapters1234Button.spriteName = "Buy";
-			if(buyButtonLabel4) {
-				buyButtonLabel4.color = enabledColor;
+			if(chapters1234Label) {
+				chapters1234Label.color = enabledColor;
 			}
 		}
 		
-		if(cond1 && cond2 && PlayerPrefs.GetInt("UnlimitedAutoRepair") == 1) {
+		if(chapters12Owned && chapters34Owned && PlayerPrefs.GetInt("UnlimitedAutoRepair") == 1) {
 			unlockEverythingButton.collider.enabled = false;
 			unlockEverythingButton.spriteName = "Buy_Disabled";
-			if(buyButtonLabel5) {
-				buyButtonLabel5.color = disabledColor;
+			if(unlockEverythingLabel) {
+				unlockEverythingLabel.color = disabledColor;
 			}
 		} else {
 			unlockEverythingButton.collider.enabled = true;
 			unlockEverythingButton.spriteName = "Buy";
-			if(buyButtonLabel5) {
-				buyButtonLabel5.color = enabledColor;
+			if(unlockEverythingLabel) {
+				unlockEverythingLabel.color = enabledColor;
 			}
 		}
 	}

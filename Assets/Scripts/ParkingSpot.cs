@@ -21,9 +21,9 @@ public class ParkingSpot : MonoBehaviour {
 		playerVehicleVelocityWithinLimit = false;
 	
 		// Hidden and non-colliding until ToggleParkingSpot(true).
-		MeshRenderer[] temp =
+		MeshRenderer[] meshRenderers =
 			gameObject.GetComponentsInChildren<MeshRenderer>();
-		foreach(MeshRenderer mr in temp ) 
+		foreach(MeshRenderer mr in meshRenderers ) 
 			mr.enabled = false;
 		
 		if(gameObject.collider != null) {

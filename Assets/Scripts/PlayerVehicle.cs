@@ -239,9 +239,9 @@ public class PlayerVehicle : MonoBehaviour {
 			SetWheelTurnAndSpeed(frontRightWheel,turn,gas);
 			
 			// Both wheel sprites show twice the left wheel's physical steer angle.
-			float angle5 = frontLeftWheel.transform.localEulerAngles.y;
-			frontLeftWheelSprite.transform.localEulerAngles = new Vector3(0,angle5*2.0f,0);
-			frontRightWheelSprite.transform.localEulerAngles = new Vector3(0,angle5*2.0f,0);
+			float wheelAngle = frontLeftWheel.transform.localEulerAngles.y;
+			frontLeftWheelSprite.transform.localEulerAngles = new Vector3(0,wheelAngle*2.0f,0);
+			frontRightWheelSprite.transform.localEulerAngles = new Vector3(0,wheelAngle*2.0f,0);
 			
 			if (this.engineClip.isPlaying && Time.time > ignitionStartTime + 0.5f)
 			{
@@ -497,9 +497,9 @@ public class PlayerVehicle : MonoBehaviour {
 	/// </summary>
 	void SetWheelTurnAndSpeed(GameObject wheel, float turn, float speed)
 	{
-		Vector3 temp2 = wheel.transform.InverseTransformDirection( wheel.rigidbody.velocity);
-		temp2 = new Vector3(temp2.x , 0,temp2.z);
-		wheel.rigidbody.velocity = wheel.transform.TransformDirection(temp2);
+		Vector3 localVelocity = wheel.transform.InverseTransformDirection( wheel.rigidbody.velocity);
+		localVelocity = new Vector3(localVelocity.x , 0,localVelocity.z);
+		wheel.rigidbody.velocity = wheel.transform.TransformDirection(localVelocity);
 
 		wheel.transform.localRotation = Quaternion.Euler(new Vector3(0.0f , turn * maxTurnAngle,0.0f ));
 

@@ -30,8 +30,6 @@ public class CameraMovement : MonoBehaviour
 		{
 			Vector3 startPosition = thisTransform.position;
 			startPosition.x = target.transform.position.x;
-			thisTransform.position = startPosition;
-			startPosition = thisTransform.position;
 			startPosition.z = target.transform.position.z;
 			thisTransform.position = startPosition;
 		}
@@ -63,10 +61,8 @@ public class CameraMovement : MonoBehaviour
 				// Clamping after the move means the camera stops at the limits even when the
 				// vehicle leaves them. minX must not exceed maxX, nor minZ exceed maxZ.
 				Vector3 clampedPosition = thisTransform.position;
-				clampedPosition.x = Mathf.Clamp(thisTransform.position.x, minX, maxX);
-				thisTransform.position = clampedPosition;
-				clampedPosition = thisTransform.position;
-				clampedPosition.z = Mathf.Clamp(thisTransform.position.z, minZ, maxZ);
+				clampedPosition.x = Mathf.Clamp(clampedPosition.x, minX, maxX);
+				clampedPosition.z = Mathf.Clamp(clampedPosition.z, minZ, maxZ);
 				thisTransform.position = clampedPosition;
 				
 				lastFramePosition = thisTransform.position;

@@ -909,7 +909,6 @@ public class ChapterMenuControl : MonoBehaviour
 					}
 
 					bool unlockWithStars = false;
-					int starCount = PlayerPrefs.GetInt("TotalStarCount");
 					// Access comes from the stored "Ch{n}Unlocked" flag, not from comparing
 					// TotalStarCount to the thresholds. isGod bypasses the check, and Start always
 					// sets it false.

@@ -1466,7 +1466,6 @@ public class GameManager : MonoBehaviour {
 	
 	string GetChapterName() {
 		string str = string.Empty;
-		int levelNumber = 0;
 		switch(PlayerPrefs.GetInt("LoadedPack")) {
 			case 1:
 				str = "AMATEUR";
@@ -1485,8 +1484,7 @@ public class GameManager : MonoBehaviour {
 				break;
 		}
 		
-		levelNumber = GetLevelNumberWithinCurrentPack();
-		str = string.Format("{0} : LEVEL {1}",str, levelNumber);
+		str = string.Format("{0} : LEVEL {1}",str, GetLevelNumberWithinCurrentPack());
 		return str;
 	}
 	

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J12-J18: a level from its start to its level-over screen.
+// A level from its start to its level-over screen.
 public class LevelTests : GameTest
 {
 	static GameObject Rig { get { return Find("CameraRig"); } }

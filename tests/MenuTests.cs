@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J1-J11: the splash, the chapter menu and its pages, the shop.
+// The splash, the chapter menu and its pages, the shop.
 public class MenuTests : GameTest
 {
 	[Fact]

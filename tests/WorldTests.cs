@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J19-J21: traffic lights, waypoint traffic and the small UI behaviours.
+// Traffic lights, waypoint traffic and the small UI behaviours.
 public class WorldTests : GameTest
 {
 	[Fact]

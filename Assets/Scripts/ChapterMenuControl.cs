@@ -9,7 +9,7 @@ public class ChapterMenuControl : MonoBehaviour
 	/// chapter. SetUpChaptersAndLevels only reads the entries below both this length and
 	/// chapterButtons.Length.
 	/// </summary>
-	public static int[] kStartsRequiredToUnlockChapters = new int[]{
+	public static int[] kStarsRequiredToUnlockChapters = new int[]{
 		0,
 		40,
 		90,
@@ -322,14 +322,14 @@ public class ChapterMenuControl : MonoBehaviour
 		}
 		int starsAvailable = PlayerPrefs.GetInt("TotalStarCount");
 		for (i=1;i<chapterNos;++i) {
-			if(i < kStartsRequiredToUnlockChapters.Length)
+			if(i < kStarsRequiredToUnlockChapters.Length)
 			{
 				tk2dSprite chapterSprite = chapterObjects[i].GetComponentInChildren<tk2dSprite>();
 				if( chapterSprite ) {
 
 					// The lock sprite shows while the star total is below the chapter's threshold.
 					// Chapter 0 is skipped because it never locks.
-					chapterSprite.renderer.enabled = starsAvailable < kStartsRequiredToUnlockChapters[i];
+					chapterSprite.renderer.enabled = starsAvailable < kStarsRequiredToUnlockChapters[i];
 				}
 			}
 		}

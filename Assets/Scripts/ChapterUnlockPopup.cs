@@ -14,7 +14,7 @@ public class ChapterUnlockPopup : MonoBehaviour {
 		string[] packNames = new string[] { "BEGINNER", "AMATEUR", "PRO", "EXPERT", "VETERAN" };
 		NGUITools.SetActive(popUp, true);
 		packNameLabel.text = packNames[chapterNo];
-		starsLabel.text = string.Format("{0}/{1}", PlayerPrefs.GetInt("TotalStarCount"), ChapterMenuControl.kStartsRequiredToUnlockChapters[chapterNo]);
+		starsLabel.text = string.Format("{0}/{1}", PlayerPrefs.GetInt("TotalStarCount"), ChapterMenuControl.kStarsRequiredToUnlockChapters[chapterNo]);
 		chapterMenuControl.IgnoreTouches = true;
 	}
 	

@@ -753,25 +753,25 @@ public class GameManager : MonoBehaviour {
 		// Thresholds are checked from the highest pack down, and the chain is else-if, so at most
 		// one pack is unlocked and announced per completion. A pack already unlocked is skipped in
 		// favour of the next lower one that is still locked.
-		if(totalStarCount >= ChapterMenuControl.kStartsRequiredToUnlockChapters[4]
+		if(totalStarCount >= ChapterMenuControl.kStarsRequiredToUnlockChapters[4]
 			 && PlayerPrefs.GetInt("Ch4Unlocked") <= 0) {
 			showUnlockPopup = true; 
 			packUnlocked = "VETERAN";
 			PlayerPrefs.SetInt("Ch4Unlocked",1);
 			PlayerPrefs.Save();
-		} else if(totalStarCount >= ChapterMenuControl.kStartsRequiredToUnlockChapters[3]
+		} else if(totalStarCount >= ChapterMenuControl.kStarsRequiredToUnlockChapters[3]
 				 && PlayerPrefs.GetInt("Ch3Unlocked") <= 0) {
 			showUnlockPopup = true;
 			packUnlocked = "EXPERT";
 			PlayerPrefs.SetInt("Ch3Unlocked",1);
 			PlayerPrefs.Save();
-		} else if(totalStarCount >= ChapterMenuControl.kStartsRequiredToUnlockChapters[2]
+		} else if(totalStarCount >= ChapterMenuControl.kStarsRequiredToUnlockChapters[2]
 				 && PlayerPrefs.GetInt("Ch2Unlocked") <= 0) {
 			showUnlockPopup = true;
 			packUnlocked = "PRO";
 			PlayerPrefs.SetInt("Ch2Unlocked",1);
 			PlayerPrefs.Save();
-		} else if(totalStarCount >= ChapterMenuControl.kStartsRequiredToUnlockChapters[1]
+		} else if(totalStarCount >= ChapterMenuControl.kStarsRequiredToUnlockChapters[1]
 				 && PlayerPrefs.GetInt("Ch1Unlocked") <= 0) {
 			showUnlockPopup = true;
 			packUnlocked = "AMATEUR";

@@ -361,9 +361,7 @@ public class ChapterMenuControl : MonoBehaviour
 				chapterObjects[j].transform.localPosition = new Vector3(chapter1PositionObject.transform.position.x-((i-j)*distanceBetweenChapterSlides),chapterObjects[0].transform.localPosition.y,chapterObjects[0].transform.localPosition.z);	
 			}
 
-			chapterObjects[j].transform.localScale = new Vector3(chapter1PositionObject.transform.lossyScale.x,
-			                                                      chapter1PositionObject.transform.lossyScale.y,
-			                                                      chapter1PositionObject.transform.lossyScale.z);
+			chapterObjects[j].transform.localScale = chapter1PositionObject.transform.lossyScale;
 			
 		}
 		

@@ -305,11 +305,11 @@ public class GameManager : MonoBehaviour {
 				currentEndingPoint = parkingSpotsParent.transform.Find(levelData.checkpoints[currentCheckPointNumber].endingPoint).gameObject;
 				
 				if(currentStartingPoint == null) {
-					print(("couldn't find this starting point:" + levelData.checkpoints[currentCheckPointNumber].startingPoint));
+					print("couldn't find this starting point:" + levelData.checkpoints[currentCheckPointNumber].startingPoint);
 				}
 				
 				if(currentEndingPoint == null) {
-					print(("couldn't find this ending point:" + levelData.checkpoints[currentCheckPointNumber].endingPoint));
+					print("couldn't find this ending point:" + levelData.checkpoints[currentCheckPointNumber].endingPoint);
 				}
 				
 				if(levelData.checkpoints[currentCheckPointNumber] == null) {
@@ -669,7 +669,7 @@ public class GameManager : MonoBehaviour {
 		UpdateSoundButtonDisplay(levelOverScreensoundButton);
 		// The next-level button is removed when the saved mask is no greater than this level's own
 		// bit. Example: level 3 has bit 4, so a saved progress of 0 to 4 hides it.
-		if(PlayerPrefs.GetInt(("Ch"+chapterNumber+"Progress")) <= (1 << (levelNumber-1))) {
+		if(PlayerPrefs.GetInt("Ch"+chapterNumber+"Progress") <= (1 << (levelNumber-1))) {
 			Destroy(nextLevelButton);
 			levelOverButtonGroup.transform.localPosition = new Vector3(150, 0, 0);
 		}
@@ -793,13 +793,13 @@ public class GameManager : MonoBehaviour {
 		// Level 1 maps to bit 0 (mask 1) and level 5 to bit 4 (mask 16). levelNumber must be 1..25
 		// to stay inside the chapter mask.
 		int levelCompletionMask = 1 << (levelNumber-1);
-		int currentChapterProgress = PlayerPrefs.GetInt(("Ch"+chapterNumber+"Progress"));
+		int currentChapterProgress = PlayerPrefs.GetInt("Ch"+chapterNumber+"Progress");
 		print("LevelComplete - chapterProgress: " + currentChapterProgress + "  chapterNumber: " + chapterNumber + "  levelNumber: " + levelNumber + "  levelCompletionMask: " + levelCompletionMask + "\n");
 		// First completion stores the new bit. On a replay the bit is removed from the local value
 		// only, so the saved progress is unchanged while the check below cannot match.
 		if((currentChapterProgress & levelCompletionMask) == 0) {
 			currentChapterProgress = currentChapterProgress | levelCompletionMask;
-			PlayerPrefs.SetInt(("Ch"+chapterNumber+"Progress"),currentChapterProgress);
+			PlayerPrefs.SetInt("Ch"+chapterNumber+"Progress",currentChapterProgress);
 			PlayerPrefs.Save();
 		} else {
 			currentChapterProgress &= ~(levelCompletionMask);
@@ -1330,7 +1330,7 @@ public class GameManager : MonoBehaviour {
 	public void UpdateStoreButtonsPositions() {
 		// Tabs spread outward from a 3:2 layout. Example: 16:9 has ratio 1.778, which shifts the
 		// outer tabs by 0.278 * 400, about 111 units, giving x of about -751 and 751.
-		float ratio = ((Screen.width*1.0f)/(Screen.height*1.0f));
+		float ratio = (float)Screen.width / Screen.height;
 		storeButtons[0].transform.localPosition = new Vector3((-640 - ((ratio-1.5f)*400)),-486,-0.2f);
 		storeButtons[1].transform.localPosition = new Vector3((-220 - ((ratio-1.5f)*200)),-486,-0.2f);
 		storeButtons[2].transform.localPosition = new Vector3((220 + ((ratio-1.5f)*200)),-486,-0.2f);

@@ -41,8 +41,8 @@ public class SchoolKidAnimation : MonoBehaviour {
 			spawn = true;
 			
 			// Positions are copied again every frame while fetchData stays true.
-			startPosition = new Vector3(animationManager.startPosition.x,animationManager.startPosition.y,animationManager.startPosition.z);
-			endPosition = new Vector3(animationManager.endPosition.x,animationManager.endPosition.y,animationManager.endPosition.z);
+			startPosition = animationManager.startPosition;
+			endPosition = animationManager.endPosition;
 		}
 		
 		if(spawn)
@@ -53,7 +53,7 @@ public class SchoolKidAnimation : MonoBehaviour {
 				// interval.
 				if(Time.time > (lastSpawnTime + kidSpawnInterval))
 				{
-					tempObject = (GameObject)Instantiate(schoolKidPrefab, new Vector3(startPosition.x,startPosition.y,startPosition.z), Quaternion.identity);
+					tempObject = (GameObject)Instantiate(schoolKidPrefab, startPosition, Quaternion.identity);
 					
 					tempObject.GetComponentInChildren<TweenObject>().SetStartAndEndPositionsAndStartOff(startPosition,endPosition);
 					

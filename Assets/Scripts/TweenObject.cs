@@ -13,7 +13,7 @@ public class TweenObject : MonoBehaviour {
 	public void PlayTween()
 	{
 		gameObject.GetComponentInChildren<tk2dAnimatedSprite>().Play();
-		gameObject.transform.position = new Vector3(startPosition.x,startPosition.y,startPosition.z);
+		gameObject.transform.position = startPosition;
 		// Moves linearly at 0.3 units/s while facing startPosition, then destroys itself.
 		iTween.MoveTo(this.gameObject,iTween.Hash("position",endPosition,"speed",0.3f, "looktarget",startPosition, "easetype","linear","oncomplete","DestroyObject"));
 	}

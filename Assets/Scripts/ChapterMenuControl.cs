@@ -1433,45 +1433,45 @@ public class ChapterMenuControl : MonoBehaviour
 	private int GetLevelNumberWithinCurrentPack()
 	{
 		int[] kStartingLevel = new int[5]{1, 6, 11, 16, 21};
-		int val = 0;
+		int levelNumber = 0;
 		int pack = PlayerPrefs.GetInt("LoadedPack");
 		if(pack >=0 && pack < 5)
 		{
 			// what was the original lvel selected in the pack 
-			val = chapterNo + ((PlayerPrefs.GetInt("LoadingLevel") - kStartingLevel[pack])*4);
-			if(val > 20)
+			levelNumber = chapterNo + ((PlayerPrefs.GetInt("LoadingLevel") - kStartingLevel[pack])*4);
+			if(levelNumber > 20)
 			{
-				val %= 20;	
+				levelNumber %= 20;	
 			}
 			
 		}
-		return val;
+		return levelNumber;
 	}
 	
 	private string GetChapterName()
 	{
-		string name = string.Empty;
+		string chapterName = string.Empty;
 		int pack = PlayerPrefs.GetInt("LoadedPack");
 		switch(pack)
 		{
 			case 1:
-			name = "AMATEUR";
+			chapterName = "AMATEUR";
 			break;
 			case 2:
-			name = "PRO";
+			chapterName = "PRO";
 			break;
 			case 3:
-			name = "EXPERT";
+			chapterName = "EXPERT";
 			break;
 			case 4:
-			name = "VETERAN";
+			chapterName = "VETERAN";
 			break;
 			default:
-			name = "BEGINNER";
+			chapterName = "BEGINNER";
 			break;
 		}
 		
-		return name;
+		return chapterName;
 	}
 
 	private void SettingsDemoFinished()

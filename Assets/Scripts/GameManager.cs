@@ -1465,27 +1465,27 @@ public class GameManager : MonoBehaviour {
 	}
 	
 	string GetChapterName() {
-		string str = string.Empty;
+		string chapterName = string.Empty;
 		switch(PlayerPrefs.GetInt("LoadedPack")) {
 			case 1:
-				str = "AMATEUR";
+				chapterName = "AMATEUR";
 				break;
 			case 2:
-				str = "PRO";
+				chapterName = "PRO";
 				break;
 			case 3:
-				str = "EXPERT";
+				chapterName = "EXPERT";
 				break;
 			case 4:
-				str = "VETERAN";
+				chapterName = "VETERAN";
 				break;
 			default:
-				str = "BEGINNER";
+				chapterName = "BEGINNER";
 				break;
 		}
 		
-		str = string.Format("{0} : LEVEL {1}",str, GetLevelNumberWithinCurrentPack());
-		return str;
+		chapterName = string.Format("{0} : LEVEL {1}",chapterName, GetLevelNumberWithinCurrentPack());
+		return chapterName;
 	}
 	
 	/// <summary>

@@ -19,7 +19,7 @@ public class SchoolKidAnimation : MonoBehaviour {
 	
 	float lastSpawnTime;
 	
-	GameObject tempObject;
+	GameObject schoolKid;
 	
 	AnimationManager animationManager;
 	
@@ -53,9 +53,9 @@ public class SchoolKidAnimation : MonoBehaviour {
 				// interval.
 				if(Time.time > (lastSpawnTime + kidSpawnInterval))
 				{
-					tempObject = (GameObject)Instantiate(schoolKidPrefab, startPosition, Quaternion.identity);
+					schoolKid = (GameObject)Instantiate(schoolKidPrefab, startPosition, Quaternion.identity);
 					
-					tempObject.GetComponentInChildren<TweenObject>().SetStartAndEndPositionsAndStartOff(startPosition,endPosition);
+					schoolKid.GetComponentInChildren<TweenObject>().SetStartAndEndPositionsAndStartOff(startPosition,endPosition);
 					
 					lastSpawnTime = Time.time;
 					
